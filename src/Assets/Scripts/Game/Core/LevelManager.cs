@@ -1,5 +1,4 @@
 using DG.Tweening;
-using engine.core.game;
 using FairyGUI;
 using UnityEngine;
 

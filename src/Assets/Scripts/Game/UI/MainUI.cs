@@ -120,6 +120,7 @@ namespace Assets.Scripts.Game.UI
             }
 
             _gameOver_jljeCnt = G.Str2Int(Param.inst.GetParams("jlje", "100"), 100);
+            _gameOver_jljeCntTxt.text = _gameOver_jljeCnt + "";
             UpdateGameOverDialogData();
            
             _gameOverDialog.alpha = 0;
