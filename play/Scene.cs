@@ -107,7 +107,7 @@ public static class Scene {
         return view.children.Where(c => c.visible).SelectMany(c => new[] { c }.Concat(c is GComponent com ? Visible(com) : new GObject[0]));
     }
 
-    /**屏幕: 可见的视图和它们的文字按钮, 画出的精灵和它们的位置角度*/
+    /**屏幕: 可见的视图和它们的文字按钮, 画出的精灵和它们的位置角度大小*/
     public static string Screen() {
         var sb = new StringBuilder();
         foreach (var view in GRoot.inst.children.Where(v => v.visible)) {
@@ -122,7 +122,8 @@ public static class Scene {
             sb.AppendLine();
         }
         foreach (var r in Object.FindObjectsOfType<SpriteRenderer>()) {
-            sb.AppendLine($"  {r.sprite.name} {(Vector2)r.transform.position} {(r.transform.rotation.angle % 360 + 360) % 360:F0}");
+            var size = r.bounds.size;
+            sb.AppendLine($"  {r.sprite.name} {(Vector2)r.transform.position} {(r.transform.rotation.angle % 360 + 360) % 360:F0} {size.x:F2}x{size.y:F2}");
         }
         return sb.ToString();
     }

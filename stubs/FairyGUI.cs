@@ -14,7 +14,6 @@ namespace FairyGUI {
         public float alpha = 1;
         public Vector2 xy;
         public float width, height, initHeight;
-        public GComponent parent;
         public EventListener onClick = new EventListener();
         public GComponent asCom => this as GComponent;
         public GTextField asTextField => this as GTextField;
@@ -48,15 +47,8 @@ namespace FairyGUI {
         public GObject GetChild(string name) => children.FirstOrDefault(c => c.name == name);
         public Transition GetTransition(string name) => _transitions.FirstOrDefault(t => t._name == name);
 
-        public void AddChild(GObject child) {
-            children.Add(child);
-            child.parent = this;
-        }
-
-        public void RemoveChild(GObject child) {
-            children.Remove(child);
-            child.parent = null;
-        }
+        public void AddChild(GObject child) => children.Add(child);
+        public void RemoveChild(GObject child) => children.Remove(child);
     }
 
     public class GTextField : GObject {

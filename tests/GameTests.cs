@@ -108,7 +108,10 @@ public class GameTests {
     [Fact]
     public void StageIsClearedWhenEveryLineIsHit() {
         StartGame();
-        while (Player.inst.GetLevel() == 1) HitLine();
+        for (var i = 0; Player.inst.GetLevel() == 1; i++) {
+            Assert.True(i < 6);
+            HitLine();
+        }
         Assert.Contains("levelTxt=\"STAGE-2\"", Scene.Screen());
         Assert.All(Gm._targetLineList, tl => Assert.False(tl._isRemove));
         Assert.True(Gm.IsRun());
@@ -162,7 +165,10 @@ public class GameTests {
     [Fact]
     public void ShowTimeKnivesStickAndScoreTenOnALineOneElsewhere() {
         StartGame();
-        while (!Gm._isShowTime) HitLine();
+        for (var i = 0; !Gm._isShowTime; i++) {
+            Assert.True(i < 10);
+            HitLine();
+        }
         Assert.Contains("timeTip=\"SHOW TIME\"", Scene.Screen());
         var score = Player.inst.GetScore();
         Aim(k => Corners.Any(c => Points(k, c)));

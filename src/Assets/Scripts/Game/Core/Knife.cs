@@ -51,12 +51,12 @@ namespace Assets.Scripts.Game.Core {
 
         /**设置显示时间的尺寸*/
         public void SetShowTimeSize() {
-            _transform.localScale = Vector3.one * 1.5f;
+            _viewTransform.localScale = Vector3.one * 1.5f;
         }
 
         /**重设尺寸*/
         public void RestSize() {
-            _transform.localScale = Vector3.one;
+            _viewTransform.localScale = Vector3.one;
         }
 
 
