@@ -128,7 +128,7 @@ public static class Scene {
         return sb.ToString();
     }
 
-    /**按场景时不激活的根对象*/
+    /**场景的根对象, 先不激活*/
     private static GameObject Root(string name) {
         var o = new GameObject(name);
         o.SetActive(false);
