@@ -53,9 +53,9 @@ public static class Scene {
             .Select(s => Box(Sprite(Child(wall, "Side", s.Item1, s.Item2), "wall", s.Item3, s.Item4), s.Item3, s.Item4, LayerMask.NameToLayer("Wall"), "Wall").transform).ToArray();
 
         var bombs = new[] { (0f, 2.6f), (-2f, -2f), (2f, -2f) }.Select(p => {
-            var bomb = Box(Sprite(Root("Bmob"), "bomb", 0.5f, 0.5f), 0.5f, 0.5f, LayerMask.NameToLayer("Bmob"), "Bmob");
+            var bomb = Box(Sprite(Root("Bomb"), "bomb", 0.5f, 0.5f), 0.5f, 0.5f, LayerMask.NameToLayer("Bmob"), "Bmob");
             bomb.transform.localPosition = new Vector3(p.Item1, p.Item2);
-            return bomb.AddComponent<KnifeBmob>();
+            return bomb.AddComponent<KnifeBomb>();
         }).ToArray();
 
         var gm = Root("GameManager").AddComponent<GameManager>();

@@ -32,7 +32,7 @@ namespace Assets.Scripts.Game.Core {
         /**是否显示时间*/
         public bool _isShowTime;
         /**子弹*/
-        public KnifeBmob[] _knifeBombs;
+        public KnifeBomb[] _knifeBombs;
         /**当前旋转刀*/
         private Knife _nowRotateKnife;
         /**计算时间刀*/
@@ -92,7 +92,7 @@ namespace Assets.Scripts.Game.Core {
             ScoreManaager.inst.HideUI();
             LevelManager.inst.HideUI();
             Wall.inst.HideWall();
-            HideKnifeBmobs();
+            HideKnifeBombs();
         }
 
 
@@ -109,15 +109,15 @@ namespace Assets.Scripts.Game.Core {
             _nowRotateKnife.SetSprite(GetSprite("knife_" + id));
         }
 
-        private void HideKnifeBmobs() {
+        private void HideKnifeBombs() {
             for(var i = 0; i < _knifeBombs.Length; i++) {
                 var bm = _knifeBombs[i];
                 bm._gameObject.SetActive(false);
             }
         }
 
-        private void ShowRandKnifeBmob() {
-            HideKnifeBmobs();
+        private void ShowRandKnifeBomb() {
+            HideKnifeBombs();
             var idx = Random.Range(0, _knifeBombs.Length);
             _knifeBombs[idx]._gameObject.SetActive(true);
         }
@@ -245,7 +245,7 @@ namespace Assets.Scripts.Game.Core {
 
         public void ShowGameOverDialog() {
             _center.ClearPowBar();
-            HideKnifeBmobs();
+            HideKnifeBombs();
             Assets.Scripts.Game.UI.MainUI.inst.HideUI();
             _cacleComboTime = 0f;
             _startCacleCombo = false;
@@ -472,11 +472,11 @@ namespace Assets.Scripts.Game.Core {
             RandCreateLeftAndRight(Random.value > 0.5f ? 2 : 1,TargetDir.Left);
             RandCreateLeftAndRight(Random.value > 0.5f ? 2 : 1,TargetDir.Right);
 
-            var isShowBmob = Random.value > 0.8;
-            if (isShowBmob) {
-                ShowRandKnifeBmob();
+            var isShowBomb = Random.value > 0.8;
+            if (isShowBomb) {
+                ShowRandKnifeBomb();
             } else {
-                HideKnifeBmobs();
+                HideKnifeBombs();
             }
 
         }

@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 namespace Assets.Scripts.Game.Core {
-    public class KnifeBmob : MonoBehaviour {
+    public class KnifeBomb : MonoBehaviour {
         [HideInInspector]
         public Transform _transform;
         [HideInInspector]
