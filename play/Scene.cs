@@ -72,7 +72,7 @@ public static class Scene {
         var level = Panel("Level");
         level.gameObject.AddComponent<LevelManager>()._uiPanel = level;
         var score = Panel("Score");
-        score.gameObject.AddComponent<ScoreManaager>()._uiPanel = score;
+        score.gameObject.AddComponent<ScoreManager>()._uiPanel = score;
         var tip = Panel("Tip");
         tip.gameObject.AddComponent<TipManager>()._uiPanel = tip;
 

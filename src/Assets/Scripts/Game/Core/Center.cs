@@ -45,7 +45,7 @@ namespace Assets.Scripts.Game.Core {
                 Timers.inst.Add(_showTimeSeconds, 1, s => {
                     GameManager.inst._isShowTime = false;
                     ClearPowBar();
-                    GameManager.inst.StartCacleShowTimeScore();
+                    GameManager.inst.StartCalcShowTimeScore();
                 });
             }
         }

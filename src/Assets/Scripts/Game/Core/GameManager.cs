@@ -41,10 +41,10 @@ namespace Assets.Scripts.Game.Core {
         private int _shootKnifeSoundIdx = 0;
 
         private GameObjectPool _exposePool;
-        private GameObjectPool _exposCirclePool;
+        private GameObjectPool _exposeCirclePool;
 
         /**等待计算计时显示*/
-        private WaitForSeconds _cacleShowTimeWait = new WaitForSeconds(0.03f);
+        private WaitForSeconds _calcShowTimeWait = new WaitForSeconds(0.03f);
 
         /**击中靶子线的次数*/
         public int _shootTargetLineCount = 0;
@@ -70,9 +70,9 @@ namespace Assets.Scripts.Game.Core {
         public List<Knife> _knifeList = new List<Knife>();
 
         /**开始计算分连*/
-        public bool _startCacleCombo = false;
+        public bool _startCalcCombo = false;
         /**计算时间*/
-        public float _cacleComboTime = 0;
+        public float _calcComboTime = 0;
 
         private void Awake() {
             inst = this;
@@ -87,9 +87,9 @@ namespace Assets.Scripts.Game.Core {
 
         private void InitSelectKnife() {
             _nowRotateKnife = LoadKnife(Player.inst.GetSelectModelId());
-            RestSelectKnife();
+            ResetSelectKnife();
             _center.ClearPowBar();
-            ScoreManaager.inst.HideUI();
+            ScoreManager.inst.HideUI();
             LevelManager.inst.HideUI();
             Wall.inst.HideWall();
             HideKnifeBombs();
@@ -97,7 +97,7 @@ namespace Assets.Scripts.Game.Core {
 
 
         /**重置选择的刀*/
-        public void RestSelectKnife() {
+        public void ResetSelectKnife() {
             _nowRotateKnife._transform.rotation = Quaternion.Euler(0, 0, 180);
             _nowRotateKnife._knifeTall._gameObject.SetActive(false);
         }
@@ -135,20 +135,20 @@ namespace Assets.Scripts.Game.Core {
         }
 
         public void StartGame() {
-            _cacleComboTime = 0;
+            _calcComboTime = 0;
             LevelManager.inst.ShowUI();
-            ScoreManaager.inst.ShowUI();
+            ScoreManager.inst.ShowUI();
             _gameState = GameState.Run;
-            _nowRotateKnife.RandRoateDir();
-            _nowRotateKnife._isStartRoate = true;
+            _nowRotateKnife.RandRotateDir();
+            _nowRotateKnife._isStartRotate = true;
             RandCreateTargetLine();
         }
 
         /**清除射击刀列表*/
         private void ClearShootKnifeList() {
             for(var i = 0; i < _knifeList.Count; i++) {
-                var knfe = _knifeList[i];
-                knfe.Free();
+                var knife = _knifeList[i];
+                knife.Free();
             }
             _knifeList.Clear();
         }
@@ -158,28 +158,28 @@ namespace Assets.Scripts.Game.Core {
             AdManager.ShowDialog("ad_rand_replay");           
             _center.ClearPowBar();
             Assets.Scripts.Game.UI.MainUI.inst.ShowUI();
-            _cacleComboTime = 0;
+            _calcComboTime = 0;
             Player.inst.Clear();
             _gameState = GameState.Run;
             Assets.Scripts.Game.UI.MenuUI.inst.HideUI();
             Assets.Scripts.Game.UI.MainUI.inst.HideGameOverDialog();
             LevelManager.inst.ShowUI();
-            ScoreManaager.inst.ShowUI();
+            ScoreManager.inst.ShowUI();
             Wall.inst.ShowWall();
             ClearShootKnifeList();
             ShowCenterUI();
             _nowRotateKnife.Free();
             _nowRotateKnife = LoadKnife(Player.inst.GetSelectModelId());
             _nowRotateKnife._knifeTall._gameObject.SetActive(false);
-            _nowRotateKnife.RandRoateDir();
-            _nowRotateKnife._isStartRoate = true;
+            _nowRotateKnife.RandRotateDir();
+            _nowRotateKnife._isStartRotate = true;
             RandCreateTargetLine();
         }
 
         /**复活游戏*/
         public void FHGame() {
             Assets.Scripts.Game.UI.MainUI.inst.ShowUI();
-            _cacleComboTime = 0;
+            _calcComboTime = 0;
             _gameState = GameState.Run;
         }
 
@@ -194,7 +194,7 @@ namespace Assets.Scripts.Game.Core {
             if (_nowRotateKnife != null) {
                 _nowRotateKnife._gameObject.SetActive(true);
                 _nowRotateKnife._isShooting = false;
-                _nowRotateKnife._isStartRoate = false;
+                _nowRotateKnife._isStartRotate = false;
                 _nowRotateKnife._rigidbody2D.bodyType = RigidbodyType2D.Kinematic;
                 _nowRotateKnife._rigidbody2D.velocity = Vector2.zero;
                 _nowRotateKnife._transform.position = Vector3.zero;
@@ -247,8 +247,8 @@ namespace Assets.Scripts.Game.Core {
             _center.ClearPowBar();
             HideKnifeBombs();
             Assets.Scripts.Game.UI.MainUI.inst.HideUI();
-            _cacleComboTime = 0f;
-            _startCacleCombo = false;
+            _calcComboTime = 0f;
+            _startCalcCombo = false;
             ClearTargetLineList();
             Wall.inst.PlayGameOverExpose();
             Wall.inst.HideWall();
@@ -259,7 +259,7 @@ namespace Assets.Scripts.Game.Core {
             Timers.inst.Add(2f, 1, s => {
                 Sounds.inst.PlayOneShotSound("UI", "GameResult");
                 LevelManager.inst.HideUI();
-                ScoreManaager.inst.HideUI();
+                ScoreManager.inst.HideUI();
                 Assets.Scripts.Game.UI.MenuUI.inst.ShowGoldPanel();
                 HideCenterUI();
                 Assets.Scripts.Game.UI.MainUI.inst.ShowGameOverDialog();
@@ -268,20 +268,20 @@ namespace Assets.Scripts.Game.Core {
 
 
         /**开始计算显示时间分数*/
-        public void StartCacleShowTimeScore() {
+        public void StartCalcShowTimeScore() {
             _calcShowTimeKnife = true;
-            StartCoroutine(CacleShowTimeScore());
+            StartCoroutine(CalcShowTimeScore());
         }
 
         /**计算显示时间分数*/
-        private IEnumerator CacleShowTimeScore() {
+        private IEnumerator CalcShowTimeScore() {
             while (_knifeList.Count > 0) {
                 var idx = Random.Range(0, _knifeList.Count);
                 var k = _knifeList[idx];
-                k.CacleShowTime();
+                k.CalcShowTime();
                 _knifeList.RemoveAt(idx);
                 PlayShootKnifeSound();
-                yield return _cacleShowTimeWait;
+                yield return _calcShowTimeWait;
             }
             _calcShowTimeKnife = false;
             HideNowSelectKnifeStar();
@@ -324,7 +324,7 @@ namespace Assets.Scripts.Game.Core {
             var expose = CreateExpose();
             expose._transform.position = pos;
             expose.Play();
-            ShowExposCircle(pos);
+            ShowExposeCircle(pos);
         }
 
         /**生成碎刀*/
@@ -337,13 +337,13 @@ namespace Assets.Scripts.Game.Core {
             return expose;
         }
 
-        private void ShowExposCircle(Vector3 pos) {
-            if (_exposCirclePool == null) {
-                _exposCirclePool = Pools.Create("p_exposCircle", Resources.Load<GameObject>("Prefabs/ExposeCircle"), 50, 200);
+        private void ShowExposeCircle(Vector3 pos) {
+            if (_exposeCirclePool == null) {
+                _exposeCirclePool = Pools.Create("p_exposCircle", Resources.Load<GameObject>("Prefabs/ExposeCircle"), 50, 200);
             }
-            var o = _exposCirclePool.Obtain();
-            var exposCircle = o.GetComponent<ExposeCircle>();
-            exposCircle.Show(pos);
+            var o = _exposeCirclePool.Obtain();
+            var exposeCircle = o.GetComponent<ExposeCircle>();
+            exposeCircle.Show(pos);
         }
 
         public void AddShootTargetLineCount() {
@@ -371,9 +371,9 @@ namespace Assets.Scripts.Game.Core {
             var minLen = 1f;
             var maxLen = 1.7f;
             var xlen = Random.Range(minLen, maxLen);
-            var sca = tl._transfom.localScale;
+            var sca = tl._transform.localScale;
             sca.x = xlen;
-            tl._transfom.localScale = sca;
+            tl._transform.localScale = sca;
 
             var halfLen = tl.GetLen() / 2;
             var maxX = _targetLineMaxX;
@@ -385,7 +385,7 @@ namespace Assets.Scripts.Game.Core {
                 y = Bottom_Pos;
             }
 
-            var pos = tl._transfom.position;
+            var pos = tl._transform.position;
             pos.x = x;
             pos.y = y;
             if ((pos.x + halfLen) >= maxX) {
@@ -394,7 +394,7 @@ namespace Assets.Scripts.Game.Core {
                 pos.x = minX + halfLen;
             }
 
-            tl._transfom.position = pos;
+            tl._transform.position = pos;
 
             tl.ShowEffects(false);
         }
@@ -406,9 +406,9 @@ namespace Assets.Scripts.Game.Core {
             var minLen = 0.6f;
             var maxLen = 1.7f;
             var ylen = Random.Range(minLen, maxLen);
-            var sca = tl._transfom.localScale;
+            var sca = tl._transform.localScale;
             sca.y = ylen;
-            tl._transfom.localScale = sca;
+            tl._transform.localScale = sca;
 
             var halfLen = tl.GetLen() / 2;
 
@@ -421,7 +421,7 @@ namespace Assets.Scripts.Game.Core {
                 x = -RIGHT_POS;
             }
 
-            var pos = tl._transfom.position;
+            var pos = tl._transform.position;
             pos.x = x;
             pos.y = y;
             if ((pos.y + halfLen) >= maxY) {
@@ -429,7 +429,7 @@ namespace Assets.Scripts.Game.Core {
             } else if ((pos.y - halfLen) <= minY) {
                 pos.y = minY + halfLen;
             }
-            tl._transfom.position = pos;
+            tl._transform.position = pos;
             tl.ShowEffects(true);
 
             //创建两个
@@ -449,17 +449,17 @@ namespace Assets.Scripts.Game.Core {
 
                 var tl1 = CreateTargetLineY();
                 _targetLineList.Add(tl1);
-                var sca1 = tl1._transfom.localScale;
+                var sca1 = tl1._transform.localScale;
                 sca1.y = 1;
-                tl1._transfom.localScale = sca1;
+                tl1._transform.localScale = sca1;
                 var len1 = tl1.GetLen();
                 var maxLen1 = boundaryLen / len1;
                 maxLen1 = Mathf.Min(maxLen, maxLen1);
 
                 var yl = Random.Range(minLen, maxLen1);
                 sca1.y = yl;
-                tl1._transfom.localScale = sca1;
-                tl1._transfom.position = new Vector3(x, mid);
+                tl1._transform.localScale = sca1;
+                tl1._transform.position = new Vector3(x, mid);
                 tl1.ShowEffects(true);
             }
         }
@@ -506,23 +506,23 @@ namespace Assets.Scripts.Game.Core {
         }
 
         /**开始计算连击*/
-        public void StartCalceCombo() {
-            _startCacleCombo = true;
+        public void StartCalcCombo() {
+            _startCalcCombo = true;
         }
 
         /**是计划连击*/
-        public bool IsStartCacleCombo() {
-            return _startCacleCombo;
+        public bool IsStartCalcCombo() {
+            return _startCalcCombo;
         }
 
         /**检测计划连击状态*/
-        private void CheckCacleComboStatus() {
+        private void CheckCalcComboStatus() {
             if (_nowRotateKnife != null && _isShowTime ==false && _calcShowTimeKnife==false) {
-                if (_startCacleCombo) {
-                    _cacleComboTime += Time.deltaTime;
-                    if (_cacleComboTime >= 2) {
-                        _cacleComboTime = 0f;
-                        _startCacleCombo = false;
+                if (_startCalcCombo) {
+                    _calcComboTime += Time.deltaTime;
+                    if (_calcComboTime >= 2) {
+                        _calcComboTime = 0f;
+                        _startCalcCombo = false;
                         HideNowSelectKnifeStar();
                         Player.inst.ClearComboCnt();
                     }
@@ -532,7 +532,7 @@ namespace Assets.Scripts.Game.Core {
 
         private void Update() {
             if (IsRun()) {
-                CheckCacleComboStatus();
+                CheckCalcComboStatus();
                 if (Input.GetMouseButtonDown(0)) {
                     var isTouch = Stage.isTouchOnUI;
                     if (!isTouch) {
@@ -553,14 +553,14 @@ namespace Assets.Scripts.Game.Core {
             knife._transform.parent = _transform;
             knife._transform.position = _center._transform.position;
             knife._transform.rotation = Quaternion.identity;
-            knife._isStartRoate = false;
+            knife._isStartRotate = false;
             knife._isShooting = false;
             knife._isFree = false;
             knife._isWDShoot = false;
             knife._rigidbody2D.bodyType = RigidbodyType2D.Kinematic;
             knife._knifeTall._gameObject.SetActive(true);
             knife._knifeTall.HideTail();
-            knife.RestSize();
+            knife.ResetSize();
             knife.HideStar();
 
             var spName = "knife_"+typeid;
@@ -581,7 +581,7 @@ namespace Assets.Scripts.Game.Core {
                 if (!tl._isRemove) {
                     var knife = LoadKnife(Player.inst.GetSelectModelId());
                     knife._transform.position = pp;
-                    knife._transform.up = tl._transfom.position;
+                    knife._transform.up = tl._transform.position;
 
                     knife._isShooting = true;
                     knife._isWDShoot = true;

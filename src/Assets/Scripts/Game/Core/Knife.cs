@@ -14,7 +14,7 @@ namespace Assets.Scripts.Game.Core {
         public bool _isWDShoot;
 
         /**开始旋转*/
-        public bool _isStartRoate;
+        public bool _isStartRotate;
         /**是否正在射击*/
         public bool _isShooting;
 
@@ -27,7 +27,7 @@ namespace Assets.Scripts.Game.Core {
         /**射击速度*/
         public float _shootSpeed = 5;
 
-        private int _roateDir = 1;
+        private int _rotateDir = 1;
 
         public Rigidbody2D _rigidbody2D;
 
@@ -55,7 +55,7 @@ namespace Assets.Scripts.Game.Core {
         }
 
         /**重设尺寸*/
-        public void RestSize() {
+        public void ResetSize() {
             _viewTransform.localScale = Vector3.one;
         }
 
@@ -109,13 +109,13 @@ namespace Assets.Scripts.Game.Core {
                     var rotateZ = _transform.localEulerAngles.z;
                     var rayHit = Physics2D.BoxCast(boundCenter, size, rotateZ, _transform.up, 0f, GameManager.inst._knifeTargetLayerMask);
                     if (rayHit) {                        
-                        if (GameManager.inst.IsStartCacleCombo()) {
+                        if (GameManager.inst.IsStartCalcCombo()) {
                             Player.inst.AddComboCnt();
                             GameManager.inst.ShowNowSelectKnifeStar();
-                            GameManager.inst._cacleComboTime = 0f;
+                            GameManager.inst._calcComboTime = 0f;
                         }
                         TipManager.inst.ShowOther();
-                        GameManager.inst.StartCalceCombo();
+                        GameManager.inst.StartCalcCombo();
                         GameManager.inst.ShowExpose(rayHit.point);
                         if (!GameManager.inst._isShowTime && !_isWDShoot) {
                             GameManager.inst.AddPowBar();
@@ -154,7 +154,7 @@ namespace Assets.Scripts.Game.Core {
         }
 
         /**计算计时分数*/
-        public void CacleShowTime() {
+        public void CalcShowTime() {
             var bounds = _collider.bounds;
             var boundCenter = bounds.center;
             var size = _collider.size;
@@ -199,23 +199,23 @@ namespace Assets.Scripts.Game.Core {
                 if (_isShooting) {
                     _transform.Translate(_transform.up * _shootSpeed * Time.deltaTime, Space.World);
                     CheckOutScreen();
-                } else if (_isStartRoate) {
-                    _transform.Rotate(0, 0, _roateSpeed * _roateDir * Time.deltaTime);
+                } else if (_isStartRotate) {
+                    _transform.Rotate(0, 0, _roateSpeed * _rotateDir * Time.deltaTime);
                 }
             } else {
                 if (GameManager.inst._screenState == ScreenState.Menu) {
                     //菜单时也旋转刀模型
-                    _transform.Rotate(0, 0, _roateSpeed * _roateDir * Time.deltaTime);
+                    _transform.Rotate(0, 0, _roateSpeed * _rotateDir * Time.deltaTime);
                 }
             }
         }
 
         /**随机旋转的方向*/
-        public void RandRoateDir() {
+        public void RandRotateDir() {
             if (Random.value > 0.5f) {
-                _roateDir = 1;
+                _rotateDir = 1;
             } else {
-                _roateDir = -1;
+                _rotateDir = -1;
             }
         }
     }

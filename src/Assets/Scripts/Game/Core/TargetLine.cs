@@ -5,7 +5,7 @@ namespace Assets.Scripts.Game.Core {
     /**靶子线*/
     public class TargetLine : MonoBehaviour {
         [HideInInspector]
-        public Transform _transfom;
+        public Transform _transform;
         [HideInInspector]
         public GameObject _gameObject;
         public bool _isFree;
@@ -15,7 +15,7 @@ namespace Assets.Scripts.Game.Core {
         private Tween _showTween;
 
         private void Awake() {
-            _transfom = transform;
+            _transform = transform;
             _gameObject = gameObject;
             _collider = GetComponent<BoxCollider2D>();
         }
@@ -28,16 +28,16 @@ namespace Assets.Scripts.Game.Core {
 
         /**显示: 沿长轴长出来*/
         public void ShowEffects(bool isVertical) {
-            var sca = _transfom.localScale;
+            var sca = _transform.localScale;
             var len = isVertical ? sca.y : sca.x;
             _showTween = DOTween.To(() => 0f, v => {
-                var s = _transfom.localScale;
+                var s = _transform.localScale;
                 if (isVertical) {
                     s.y = v;
                 } else {
                     s.x = v;
                 }
-                _transfom.localScale = s;
+                _transform.localScale = s;
             }, len, 0.2f);
         }
 

@@ -3,8 +3,8 @@ using UnityEngine;
 
 namespace Assets.Scripts.Game.Core {
     /**分数*/
-    public class ScoreManaager : MonoBehaviour {
-        public static ScoreManaager inst;
+    public class ScoreManager : MonoBehaviour {
+        public static ScoreManager inst;
         public UIPanel _uiPanel;
         private GComponent _uiView;
         private GTextField _scoreTxt;
