@@ -1,3 +1,4 @@
+using Assets.Scripts.Game.UI;
 using FairyGUI;
 using UnityEngine;
 
@@ -41,7 +42,7 @@ namespace Assets.Scripts.Game.Core {
             UpdatePowBar();
             if (_pow == _maxPow) {
                 GameManager.inst._isShowTime = true;
-                Assets.Scripts.Game.UI.MainUI.inst.ShowTimeTip();
+                MainUI.inst.ShowTimeTip();
                 Timers.inst.Add(_showTimeSeconds, 1, s => {
                     GameManager.inst._isShowTime = false;
                     ClearPowBar();

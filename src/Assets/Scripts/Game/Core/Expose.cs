@@ -1,3 +1,4 @@
+using engine.pools;
 using FairyGUI;
 using UnityEngine;
 
@@ -17,7 +18,7 @@ namespace Assets.Scripts.Game.Core {
         /**播放碎片, 一会儿后回池*/
         public void Play() {
             Timers.inst.Add(0.5f, 1, s => {
-                engine.pools.Pools.Free(_gameObject, false);
+                Pools.Free(_gameObject, false);
             });
         }
     }

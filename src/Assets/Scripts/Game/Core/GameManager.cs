@@ -1,8 +1,10 @@
+using Assets.Scripts.Game.UI;
 using DG.Tweening;
 using engine;
 using engine.Ad;
 using engine.pools;
 using engine.utils;
+using engine.utils.bmob.utils;
 using FairyGUI;
 using System.Collections;
 using System.Collections.Generic;
@@ -124,7 +126,7 @@ namespace Assets.Scripts.Game.Core {
 
         public void StartGameReady() {
             _screenState = ScreenState.Main;
-            Assets.Scripts.Game.UI.MainUI.inst.ShowUI();
+            MainUI.inst.ShowUI();
             Player.inst.Clear();
             Wall.inst.FirstShowWall();
         }
@@ -157,12 +159,12 @@ namespace Assets.Scripts.Game.Core {
         public void RePlayGame() {
             AdManager.ShowDialog("ad_rand_replay");           
             _center.ClearPowBar();
-            Assets.Scripts.Game.UI.MainUI.inst.ShowUI();
+            MainUI.inst.ShowUI();
             _calcComboTime = 0;
             Player.inst.Clear();
             _gameState = GameState.Run;
-            Assets.Scripts.Game.UI.MenuUI.inst.HideUI();
-            Assets.Scripts.Game.UI.MainUI.inst.HideGameOverDialog();
+            MenuUI.inst.HideUI();
+            MainUI.inst.HideGameOverDialog();
             LevelManager.inst.ShowUI();
             ScoreManager.inst.ShowUI();
             Wall.inst.ShowWall();
@@ -178,7 +180,7 @@ namespace Assets.Scripts.Game.Core {
 
         /**复活游戏*/
         public void FHGame() {
-            Assets.Scripts.Game.UI.MainUI.inst.ShowUI();
+            MainUI.inst.ShowUI();
             _calcComboTime = 0;
             _gameState = GameState.Run;
         }
@@ -223,9 +225,9 @@ namespace Assets.Scripts.Game.Core {
 
             Timers.inst.Add(0.7f, 1, s => {
                 ClearShootKnifeList();
-                var showFH = engine.utils.bmob.utils.Param.inst.RandAdParams("isUseFH") && AdManager.IsLoadedRewardedVideo();
+                var showFH = Param.inst.RandAdParams("isUseFH") && AdManager.IsLoadedRewardedVideo();
                 if (showFH) {
-                    Assets.Scripts.Game.UI.MainUI.inst.ShowFHDialog();
+                    MainUI.inst.ShowFHDialog();
                 } else {
                     ShowGameOverDialog();
                 }
@@ -246,7 +248,7 @@ namespace Assets.Scripts.Game.Core {
         public void ShowGameOverDialog() {
             _center.ClearPowBar();
             HideKnifeBombs();
-            Assets.Scripts.Game.UI.MainUI.inst.HideUI();
+            MainUI.inst.HideUI();
             _calcComboTime = 0f;
             _startCalcCombo = false;
             ClearTargetLineList();
@@ -260,9 +262,9 @@ namespace Assets.Scripts.Game.Core {
                 Sounds.inst.PlayOneShotSound("UI", "GameResult");
                 LevelManager.inst.HideUI();
                 ScoreManager.inst.HideUI();
-                Assets.Scripts.Game.UI.MenuUI.inst.ShowGoldPanel();
+                MenuUI.inst.ShowGoldPanel();
                 HideCenterUI();
-                Assets.Scripts.Game.UI.MainUI.inst.ShowGameOverDialog();
+                MainUI.inst.ShowGameOverDialog();
             });
         }
 

@@ -1,3 +1,4 @@
+using engine.pools;
 using UnityEngine;
 
 namespace Assets.Scripts.Game.Core {
@@ -180,7 +181,7 @@ namespace Assets.Scripts.Game.Core {
         public void Free() {
             if (!_isFree) {
                 _isFree = true;
-                engine.pools.Pools.Free(_gameObject, false);
+                Pools.Free(_gameObject, false);
             }
         }
 

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using engine.pools;
 using UnityEngine;
 
 namespace Assets.Scripts.Game.Core {
@@ -55,7 +56,7 @@ namespace Assets.Scripts.Game.Core {
             if (!_isFree) {
                 _isFree = true;
                 _showTween.Kill();
-                engine.pools.Pools.Free(_gameObject, false);
+                Pools.Free(_gameObject, false);
             }
         }
     }

@@ -4,7 +4,6 @@ using engine.Ad;
 using engine.utils;
 using engine.utils.bmob.utils;
 using FairyGUI;
-using System;
 using UnityEngine;
 
 namespace Assets.Scripts.Game.UI
@@ -75,16 +74,16 @@ namespace Assets.Scripts.Game.UI
                 var goldIcon = _gameOver_videoBtn.GetChild("goldIcon");
                 _gameOver_videoBtn.onClick.Add(() =>
                 {
-                    AdManager.ShowRewardedVideo(new Action(() =>
+                    AdManager.ShowRewardedVideo(() =>
                     {
                         _gameOver_videoBtn.visible = false;
                         _gameOver_videoBtn.height = 0;
-                        StartCoroutine(MenuUI.inst.ShowFreeGoldAnim(new Action(() =>
+                        StartCoroutine(MenuUI.inst.ShowFreeGoldAnim(() =>
                         {
                             Player.inst.AddJe(_gameOver_jljeCnt);
-                            engine.utils.Sounds.inst.PlayOneShotSound("UI", "gold");
-                        }), MenuUI.inst._goldPanelPos,goldIcon));
-                    }));
+                            Sounds.inst.PlayOneShotSound("UI", "gold");
+                        }, MenuUI.inst._goldPanelPos,goldIcon));
+                    });
 
                 });
                 //分享
@@ -137,7 +136,7 @@ namespace Assets.Scripts.Game.UI
             _gameOver_scoreTxt.text = Player.inst.GetScore() + "";
             _gameOver_getJeTxt.text = Player.inst.GetStageGetJe() + "";
             _gameOver_comboTxt.text = Player.inst.GetNowMaxComboCnt() + "";
-            _gameOver_levelTxt.text = "STAGE-" + Player.inst.GetLevel() + "";
+            _gameOver_levelTxt.text = "STAGE-" + Player.inst.GetLevel();
         }
 
         /// <summary>
