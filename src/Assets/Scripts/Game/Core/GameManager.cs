@@ -113,8 +113,7 @@ namespace Assets.Scripts.Game.Core {
 
         private void HideKnifeBombs() {
             for(var i = 0; i < _knifeBombs.Length; i++) {
-                var bm = _knifeBombs[i];
-                bm._gameObject.SetActive(false);
+                _knifeBombs[i]._gameObject.SetActive(false);
             }
         }
 
@@ -149,8 +148,7 @@ namespace Assets.Scripts.Game.Core {
         /**清除射击刀列表*/
         private void ClearShootKnifeList() {
             for(var i = 0; i < _knifeList.Count; i++) {
-                var knife = _knifeList[i];
-                knife.Free();
+                _knifeList[i].Free();
             }
             _knifeList.Clear();
         }
@@ -217,9 +215,7 @@ namespace Assets.Scripts.Game.Core {
             Player.inst.ClearComboCnt();
             _gameState = GameState.GameOver;
 
-            var sc = Player.inst.GetScore();
-            var mc = Player.inst.GetNowMaxComboCnt();
-            Player.inst.SetMaxScoreAndCombo(sc, mc);
+            Player.inst.SetMaxScoreAndCombo(Player.inst.GetScore(), Player.inst.GetNowMaxComboCnt());
           
             CameraShake.inst.shakeDuration = 0.5f;
 
@@ -279,8 +275,7 @@ namespace Assets.Scripts.Game.Core {
         private IEnumerator CalcShowTimeScore() {
             while (_knifeList.Count > 0) {
                 var idx = Random.Range(0, _knifeList.Count);
-                var k = _knifeList[idx];
-                k.CalcShowTime();
+                _knifeList[idx].CalcShowTime();
                 _knifeList.RemoveAt(idx);
                 PlayShootKnifeSound();
                 yield return _calcShowTimeWait;
@@ -334,18 +329,14 @@ namespace Assets.Scripts.Game.Core {
             if (_exposePool == null) {
                 _exposePool = Pools.Create("p_expose", Resources.Load<GameObject>("Prefabs/Expose"), 50, 200);
             }
-            var o = _exposePool.Obtain();
-            var expose = o.GetComponent<Expose>();
-            return expose;
+            return _exposePool.Obtain().GetComponent<Expose>();
         }
 
         private void ShowExposeCircle(Vector3 pos) {
             if (_exposeCirclePool == null) {
                 _exposeCirclePool = Pools.Create("p_exposCircle", Resources.Load<GameObject>("Prefabs/ExposeCircle"), 50, 200);
             }
-            var o = _exposeCirclePool.Obtain();
-            var exposeCircle = o.GetComponent<ExposeCircle>();
-            exposeCircle.Show(pos);
+            _exposeCirclePool.Obtain().GetComponent<ExposeCircle>().Show(pos);
         }
 
         public void AddShootTargetLineCount() {
@@ -359,8 +350,7 @@ namespace Assets.Scripts.Game.Core {
         /**清除靶子线*/
         private void ClearTargetLineList() {
             for (int i = 0; i < _targetLineList.Count; i++) {
-                var tl = _targetLineList[i];
-                tl.Free();
+                _targetLineList[i].Free();
             }
             _targetLineList.Clear();
             _shootTargetLineCount = 0;
@@ -488,8 +478,7 @@ namespace Assets.Scripts.Game.Core {
             if (_targetLineYPool == null) {
                 _targetLineYPool = Pools.Create("p_tagetLineY", Resources.Load<GameObject>("Prefabs/TargetLineY"), 50, 200);
             }
-            var o = _targetLineYPool.Obtain();
-            var tl = o.GetComponent<TargetLine>();
+            var tl = _targetLineYPool.Obtain().GetComponent<TargetLine>();
             tl._isFree = false;
             tl._isRemove = false;
             return tl;
@@ -500,8 +489,7 @@ namespace Assets.Scripts.Game.Core {
             if (_targetLineXPool == null) {
                 _targetLineXPool = Pools.Create("p_tagetLineX", Resources.Load<GameObject>("Prefabs/TargetLineX"), 50, 200);
             }
-            var o = _targetLineXPool.Obtain();
-            var tl = o.GetComponent<TargetLine>();
+            var tl = _targetLineXPool.Obtain().GetComponent<TargetLine>();
             tl._isFree = false;
             tl._isRemove = false;
             return tl;
@@ -536,8 +524,7 @@ namespace Assets.Scripts.Game.Core {
             if (IsRun()) {
                 CheckCalcComboStatus();
                 if (Input.GetMouseButtonDown(0)) {
-                    var isTouch = Stage.isTouchOnUI;
-                    if (!isTouch) {
+                    if (!Stage.isTouchOnUI) {
                         ShootKnife();
                     }
                 }
@@ -550,8 +537,7 @@ namespace Assets.Scripts.Game.Core {
             if (_knifePool == null) {
                 _knifePool = Pools.Create("p_knife", Resources.Load<GameObject>("Prefabs/Knife"), 50, 200);
             }
-            var o = _knifePool.Obtain();
-            var knife = o.GetComponent<Knife>();
+            var knife = _knifePool.Obtain().GetComponent<Knife>();
             knife._transform.parent = _transform;
             knife._transform.position = _center._transform.position;
             knife._transform.rotation = Quaternion.identity;
@@ -565,8 +551,7 @@ namespace Assets.Scripts.Game.Core {
             knife.ResetSize();
             knife.HideStar();
 
-            var spName = "knife_"+typeid;
-            knife.SetSprite(GetSprite(spName));
+            knife.SetSprite(GetSprite("knife_"+typeid));
             return knife;
         }
 

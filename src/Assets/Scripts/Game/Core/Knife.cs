@@ -103,8 +103,7 @@ namespace Assets.Scripts.Game.Core {
                     if (GameManager.inst._isShowTime || GameManager.inst._calcShowTimeKnife) {
                         return;
                     }
-                     var bounds = _collider.bounds;
-                    var boundCenter = bounds.center;
+                    var boundCenter = _collider.bounds.center;
                     var size = _collider.size;
                     
                     var rotateZ = _transform.localEulerAngles.z;
@@ -121,8 +120,7 @@ namespace Assets.Scripts.Game.Core {
                         if (!GameManager.inst._isShowTime && !_isWDShoot) {
                             GameManager.inst.AddPowBar();
                         }
-                        var tl = rayHit.transform.GetComponent<TargetLine>();
-                        tl.HideEffects();
+                        rayHit.transform.GetComponent<TargetLine>().HideEffects();
                         ShowEffects();
                         Player.inst.AddScore(1);                        
                     } else {
@@ -138,8 +136,7 @@ namespace Assets.Scripts.Game.Core {
                         }
                     }
                 } else if (collision.CompareTag("Bmob")) {//击中子弹
-                    var bounds = _collider.bounds;
-                    var boundCenter = bounds.center;
+                    var boundCenter = _collider.bounds.center;
                     var size = _collider.size;
                     
                     var rotateZ = _transform.localEulerAngles.z;
@@ -156,15 +153,13 @@ namespace Assets.Scripts.Game.Core {
 
         /**计算计时分数*/
         public void CalcShowTime() {
-            var bounds = _collider.bounds;
-            var boundCenter = bounds.center;
+            var boundCenter = _collider.bounds.center;
             var size = _collider.size;
             var rotateZ = _transform.localEulerAngles.z;
             GameManager.inst.ShowExpose(boundCenter);
             var rayHit = Physics2D.BoxCast(boundCenter, size, rotateZ, _transform.up, 0f, GameManager.inst._knifeTargetLayerMask);
             if (rayHit) {                
-                var tl = rayHit.transform.GetComponent<TargetLine>();
-                tl.HideEffects();
+                rayHit.transform.GetComponent<TargetLine>().HideEffects();
                 Player.inst.AddScore(10);
             }else{
                 Player.inst.AddScore(1);
@@ -186,9 +181,7 @@ namespace Assets.Scripts.Game.Core {
         }
 
         private void CheckOutScreen() {
-            var cam = GameManager.inst._mainCamera;
-            var pos = _transform.position;
-            var viewPortPos = cam.WorldToViewportPoint(pos);
+            var viewPortPos = GameManager.inst._mainCamera.WorldToViewportPoint(_transform.position);
             if (viewPortPos.x < 0 || viewPortPos.x > 1
                 || viewPortPos.y > 1 || viewPortPos.y < 0) {
                 Free();
